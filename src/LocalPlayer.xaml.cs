@@ -1,17 +1,21 @@
 using System;
 using System.ComponentModel;
+using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
+using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using belreren.Controls.Clock;
 using belreren.Controls.Epg;
@@ -41,10 +45,592 @@ namespace belreren.Pages.VideoPlayer
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
+        private static readonly string[] AspectRatios = { "-1", "16:9", "4:3", "21:9", "2.35:1", "2.39:1", "1.85:1", "16:10", "5:4", "1:1" };
+        private static readonly string[] RepeatPaths = { "RepeatOffPath", "RepeatOnePath", "RepeatAllPath" };
+
+        private Page PlayerPage;
+        private Grid ContainerGrid, TopBar, BackGrid, RightPanel, BottomBar, GridResizeGrip, LoadingOnTop;
+        private VideoView Videoview;
+        private ContextMenu LocalPlayerMenu;
+        private MenuItem ItemCopyToClipboard, AspectMenu, MenuRecording, RecStart, AudioTrackMenu, AudioDeviceMenu, VideoTrackMenu, SubTrackMenu, ItemSubDownload;
+        private Image LogoImg;
+        private TextBlock FullChannelName, AccBlock, AccNameBlock, RecRemaining;
+        private Button EpgButton, HideSideBar, ReloadAccountButton, ShowHideUserInfoButton, BackLiveCategory, BackVodCategory, BackSeriesCategory, MuteButton,
+            PreviousButton, TogglePlay, NextButton, StopButton, TimeTableButton, RepeatButton, RecButton, EqualizerButton, AlwaysTopIcon, FullscreenButton;
+        private System.Windows.Shapes.Path PathShowList, ReloadPathAcc, RepeatPath, RecPath;
+        private Border BorderShowList;
+        private Thumb LeftSizeGrip;
+        private DataGrid LiveDataGrid, VodDataGrid, SeriesDataGrid, FavoriteDataGrid;
+        private TabItem LiveTabItem, VodTabItem, SeriesTabItem, FavoriteTabItem;
+        private LoadingIndicator RecordingPulse, Buffering;
+        private Slider VideoSlider, VolumeSlider, ContrastSlider, BrightnessSlider, SaturationSlider, HueSlider;
+        private StackPanel PlayStackPanel;
+        private Popup EqualizerPopup;
+        private DigitalClock DigClock;
+        private PlayerNotifications NotificationPlayerInfo;
+        private KeyboardControl KeyboardControlInfo;
+        private GuideChannelView EpgViewInfo;
+        private TimeTableView EpgTimeTableView;
+        private GuideView NotificationsEpgInfo;
+        private RecordingSchedule RecSchedule;
+        private SubtitleDownloader SubDownloader;
+        private CollectionViewSource LiveCollectionViewSource, VodCollectionViewSource, SeriesCollectionViewSource;
+
+        private MpvPlayerHost _player;
+        private readonly DispatcherTimer _clockTtimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+        private readonly DispatcherTimer _playerTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+        private readonly Storyboard _sbOpacityDown, _sbOpacityUpRightArrow;
+        private readonly Duration _thicknessDuration = new Duration(TimeSpan.FromMilliseconds(300));
+        private readonly string _playerPlayingString = DlgString("playing"), _playbackFinishedString = DlgString("finished"),
+            _playerPlaylistOffString = DlgString("playlistoff"), _repeatAllString = DlgString("repeatall"), _repeatOneString = DlgString("repeatone");
+        private bool _resizeInProcess, _sliderHeld, TogglePlaylist = true, IsUserInfoOpen, _liveCategoryView, _vodCategoryView, _seriesCategoryView;
+        private int _repeatMode, _aspectIndex;
+        private DateTime _recordingEnd;
+        private DataRowView _epgItemTemp;
+        private string _notificationMessage, _notificationEpgInfo;
+
+        public DataRowView CurrentEntry { get; private set; }
+
+        public string NotificationMessage
+        {
+            get => _notificationMessage;
+            set { _notificationMessage = value; ShowNotificationMessage(); }
+        }
+
+        public string NotificationEpgInfo
+        {
+            get => _notificationEpgInfo;
+            set { _notificationEpgInfo = value; RaisePropertyChanged(nameof(NotificationEpgInfo)); }
+        }
+
+        private DataRowView EpgNotification
+        {
+            set => NotificationEpgInfo = $"{value["Start"]:HH:mm} - {value["End"]:HH:mm}  {value["Title"]}";
+        }
+
+        private Visibility MediaLoadedVisibility
+        {
+            get => TopBar.Visibility;
+            set => TopBar.Visibility = value;
+        }
+
+        public bool LiveCategoryView { get => _liveCategoryView; set => ShowCategory(LiveDataGrid, BackLiveCategory, _liveCategoryView = value); }
+        public bool VodCategoryView { get => _vodCategoryView; set => ShowCategory(VodDataGrid, BackVodCategory, _vodCategoryView = value); }
+        public bool SeriesCategoryView { get => _seriesCategoryView; set => ShowCategory(SeriesDataGrid, BackSeriesCategory, _seriesCategoryView = value); }
+
+        private bool LiveListFilter(object item) => IptvDataTable.InView((DataRowView)item, LiveCategoryView, LiveDataGrid.Tag as string);
+        private bool VodListFilter(object item) => IptvDataTable.InView((DataRowView)item, VodCategoryView, VodDataGrid.Tag as string);
+        private bool SeriesListFilter(object item) => IptvDataTable.InView((DataRowView)item, SeriesCategoryView, SeriesDataGrid.Tag as string);
+
+        private static string DlgString(string key) => LanguageManager.Instance.GetLanguageFromCurrentLanguage(key, "DlgStrings");
+
+        public LocalPlayer()
+        {
+            InitializeComponent();
+            DataContext = this;
+            Focusable = true;
+            _sbOpacityDown = this.GetStoryboardResource<Storyboard>("FadeOut");
+            _sbOpacityUpRightArrow = this.GetStoryboardResource<Storyboard>("FadeIn");
+            foreach (var field in GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
+            {
+                var value = field.GetValue(this);
+                if (value is MenuItem { Header: null } menu) menu.Header = LanguageManager.Instance.GetLanguageFromCurrentLanguage(field.Name, "MenuStrings");
+                if (value is TabItem tab) tab.Header = LanguageManager.Instance.GetLanguageFromCurrentLanguage(field.Name, "ButtonStrings");
+                if (value is Button { Content: null } button) button.Content = LanguageManager.Instance.GetLanguageFromCurrentLanguage(field.Name, "ButtonStrings");
+                if (value is System.Windows.Shapes.Path path) path.Stroke = Brushes.White;
+                if (value is DataGrid grid) grid.IsReadOnly = true;
+            }
+            for (var ratio = 0; ratio < AspectRatios.Length; ratio++) ((MenuItem)AspectMenu.Items[ratio]).Header = AspectRatios[ratio];
+
+            Background = ContainerGrid.Background = Brushes.Black;
+            TextElement.SetForeground(ContainerGrid, Brushes.White);
+            TopBar.Background = RightPanel.Background = BottomBar.Background = new SolidColorBrush(Color.FromArgb(200, 20, 20, 20));
+            BackGrid.Background = GridResizeGrip.Background = Brushes.Transparent;
+            TopBar.Height = 50;
+            GridResizeGrip.Width = GridResizeGrip.Height = 10;
+            BottomBar.Height = 70;
+            TopBar.VerticalAlignment = AccBlock.VerticalAlignment = HideSideBar.VerticalAlignment = ShowHideUserInfoButton.VerticalAlignment = ReloadAccountButton.VerticalAlignment =
+                VideoSlider.VerticalAlignment = RecordingPulse.VerticalAlignment = RecRemaining.VerticalAlignment = VerticalAlignment.Top;
+            BottomBar.VerticalAlignment = AccNameBlock.VerticalAlignment = GridResizeGrip.VerticalAlignment = VerticalAlignment.Bottom;
+            LogoImg.HorizontalAlignment = LeftSizeGrip.HorizontalAlignment = HideSideBar.HorizontalAlignment = ShowHideUserInfoButton.HorizontalAlignment =
+                ReloadAccountButton.HorizontalAlignment = MuteButton.HorizontalAlignment = VolumeSlider.HorizontalAlignment = HorizontalAlignment.Left;
+            EpgButton.HorizontalAlignment = AccBlock.HorizontalAlignment = BorderShowList.HorizontalAlignment = RightPanel.HorizontalAlignment = RecordingPulse.HorizontalAlignment =
+                RecRemaining.HorizontalAlignment = PlayStackPanel.HorizontalAlignment = GridResizeGrip.HorizontalAlignment = HorizontalAlignment.Right;
+            FullChannelName.Margin = VolumeSlider.Margin = ShowHideUserInfoButton.Margin = new Thickness(60, 0, 0, 0);
+            ReloadAccountButton.Margin = new Thickness(160, 0, 0, 0);
+            ((FrameworkElement)LiveTabItem.Parent).Margin = new Thickness(5, 30, 0, 0);
+            ((FrameworkElement)MuteButton.Parent).Margin = new Thickness(0, 30, 0, 0);
+            RightPanel.Margin = new Thickness(0, 0, 0, 70);
+            RightPanel.Width = MainWindow.ConfigMng.Instance.PlaylistWidth;
+            RightPanel.MinWidth = 150;
+            LeftSizeGrip.Width = 5;
+            Panel.SetZIndex(AccNameBlock, 1);
+            AccBlock.Visibility = AccNameBlock.Visibility = RecRemaining.Visibility = BorderShowList.Visibility = MediaLoadedVisibility = Visibility.Collapsed;
+            PathShowList.Data = (Geometry)FindResource("ShowListPath");
+            RecPath.Data = (Geometry)FindResource("RecPath");
+            RepeatPath.Data = (Geometry)FindResource(RepeatPaths[0]);
+            ReloadPathAcc.Data = (Geometry)FindResource("ViewRefreshPath");
+            VideoSlider.IsMoveToPointEnabled = true;
+            VolumeSlider.Width = 100;
+            VolumeSlider.Maximum = VolumeSlider.Value = 100;
+            VolumeSlider.ValueChanged += (s, e) => _player.Volume = (int)e.NewValue;
+            EqualizerPopup.PlacementTarget = EqualizerButton;
+            ((Panel)EqualizerPopup.Child).Background = Brushes.Black;
+            foreach (var slider in new[] { ContrastSlider, BrightnessSlider, SaturationSlider, HueSlider })
+            {
+                slider.Minimum = -100;
+                slider.Maximum = 100;
+                slider.Width = 150;
+            }
+            FavoriteDataGrid.ItemsSource = MainWindow.ConfigMng.Instance.FavoritesDataTable.DefaultView;
+            ItemCopyToClipboard.IsEnabled = MenuRecording.IsEnabled = ItemSubDownload.IsEnabled = false;
+            TrackInfoClear();
+
+            _clockTtimer.Tick += (s, e) =>
+            {
+                var timeNow = DateTime.Now;
+                DigClock.Hours = timeNow.Hour;
+                DigClock.Minutes = timeNow.Minute;
+                DigClock.Seconds = timeNow.Second;
+            };
+            if (MainWindow.ConfigMng.Instance.IsDigitalClock) _clockTtimer.Start();
+            else DigClock.Opacity = 0;
+            _playerTimer.Tick += PlayerTimer_Tick;
+            _playerTimer.Start();
+            RecSchedule.Start += StartRecording;
+            SubDownloader.Downloaded += file =>
+            {
+                _player.Command("sub-add", file);
+                LoadTrackMenus();
+                NotificationMessage = DlgString("subloaded") + Path.GetFileName(file);
+            };
+            // The page loads the saved list when it is shown and differs from the loaded one.
+            Loaded += (s, e) =>
+            {
+                var list = HtmlDecode.DecodeUrlString(MainWindow.ConfigMng.Instance.DefaultList);
+                if (!list.IsNullOrEmpty() && list != MainWindow.ListUrl) ReloadAccountButton_Click(null, null);
+            };
+        }
+
 
         #endregion
 
         #region BtnClickEvents
+
+        private void ShowCategory(DataGrid grid, Button back, bool categoryView)
+        {
+            if (grid.ItemsSource is DataView view) view.RowFilter = IptvDataTable.CategoryFilter(categoryView, grid.Tag as string);
+            back.Visibility = categoryView ? Visibility.Collapsed : Visibility.Visible;
+        }
+
+        private void SetCategoryView(DataGrid grid, bool categoryView)
+        {
+            if (grid == LiveDataGrid) LiveCategoryView = categoryView;
+            else if (grid == VodDataGrid) VodCategoryView = categoryView;
+            else SeriesCategoryView = categoryView;
+        }
+
+        private void BackCategory_Click(object sender, RoutedEventArgs e) =>
+            SetCategoryView(sender == BackLiveCategory ? LiveDataGrid : sender == BackVodCategory ? VodDataGrid : SeriesDataGrid, true);
+
+        // A category row shows its streams; a stream plays, with the rows its list shows as the playlist.
+        private void OpenRow(DataGrid grid, DataRowView row)
+        {
+            if (row["Url"] is DBNull)
+            {
+                grid.Tag = row["Category"].ToString();
+                SetCategoryView(grid, false);
+                return;
+            }
+            var playlist = new DataView(row.Row.Table, ((DataView)grid.ItemsSource).RowFilter, "", DataViewRowState.CurrentRows);
+            PlayAsync(playlist[IndexOf(playlist, row.Row)]);
+        }
+
+        private static int IndexOf(DataView view, DataRow row) => view.Cast<DataRowView>().ToList().FindIndex(r => r.Row == row);
+
+        private void ClearDataRow()
+        {
+            CurrentEntry = _epgItemTemp = null;
+            LiveDataGrid.Tag = VodDataGrid.Tag = SeriesDataGrid.Tag = null;
+        }
+
+        private async void PlayAsync(DataRowView entry)
+        {
+            CurrentEntry = entry;
+            var url = entry["Url"].ToString();
+            FullChannelName.Text = entry["Name"].ToString();
+            LogoImg.Source = Uri.TryCreate(entry["Logo"].ToString(), UriKind.Absolute, out var logo) ? new BitmapImage(logo) : null;
+            Buffering.Visibility = Visibility.Visible;
+            ItemCopyToClipboard.IsEnabled = true;
+            _epgItemTemp = null;
+            if (url.StartsWith("http") && entry.Row.Table != MainWindow.IptvDataTable.CategoryVodDataTable && entry.Row.Table != MainWindow.IptvDataTable.CategorySeriesDataTable)
+            {
+                var epg = await Task.Run(() => MainWindow.IptvDataTable.GetEpgDataTable(url, false));
+                _epgItemTemp = epg.Rows.Count > 0 ? epg.DefaultView[0] : null;
+            }
+            _player.Load(url);
+        }
+
+        private void MoveCurrent(bool forward)
+        {
+            if (CurrentEntry == null) return;
+            var view = CurrentEntry.DataView;
+            PlayAsync(view[(IndexOf(view, CurrentEntry.Row) + (forward ? 1 : view.Count - 1)) % view.Count]);
+        }
+
+        private void Player_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (_player != null) return;
+            _player = new MpvPlayerHost(Videoview) { Volume = (int)VolumeSlider.Value };
+            _player.MediaLoaded += (s, a) => Dispatcher.Invoke(() =>
+            {
+                OnMediaLoaded();
+                LoadTrackMenus();
+                Buffering.Visibility = Visibility.Collapsed;
+            });
+            _player.MediaEnded += (s, a) => Dispatcher.Invoke(() =>
+            {
+                if (_repeatMode == 1) RepeatOne();
+                else if (_repeatMode == 2) RepeatAll();
+                else if (CurrentEntry == null || IndexOf(CurrentEntry.DataView, CurrentEntry.Row) == CurrentEntry.DataView.Count - 1) OnPlaylistEnded();
+                else MoveCurrent(true);
+            });
+            foreach (var device in _player.AudioDevices)
+            {
+                var deviceItem = new MenuItem { Header = device, IsCheckable = true };
+                deviceItem.Click += (s, a) =>
+                {
+                    _player.SetProperty("audio-device", device);
+                    foreach (MenuItem item in AudioDeviceMenu.Items) item.IsChecked = item == deviceItem;
+                };
+                AudioDeviceMenu.Items.Add(deviceItem);
+            }
+        }
+
+        private void PlayerTimer_Tick(object sender, EventArgs e)
+        {
+            if (_player?.Url != null && !_sliderHeld)
+            {
+                VideoSlider.Maximum = _player.Duration.TotalSeconds;
+                VideoSlider.Value = _player.Position.TotalSeconds;
+            }
+            if (!RecStart.IsChecked) return;
+            var remaining = _recordingEnd - DateTime.Now;
+            if (remaining <= TimeSpan.Zero) StopRecording();
+            else RecRemaining.Text = remaining.ToString(@"hh\:mm\:ss");
+        }
+
+        private void ResetPlayer()
+        {
+            _player.Stop();
+            TrackInfoClear();
+            MediaLoadedVisibility = Visibility.Collapsed;
+            Buffering.Visibility = Visibility.Collapsed;
+            ItemCopyToClipboard.IsEnabled = MenuRecording.IsEnabled = ItemSubDownload.IsEnabled = false;
+            VideoSlider.Value = 0;
+            _epgItemTemp = null;
+        }
+
+        public void Return()
+        {
+            _player?.Dispose();
+            _player = null;
+        }
+
+        private void TrackInfoClear()
+        {
+            foreach (var menu in new[] { VideoTrackMenu, AudioTrackMenu, SubTrackMenu })
+            {
+                menu.Items.Clear();
+                menu.IsEnabled = false;
+            }
+        }
+
+        private void TrackMenuItem_Click(object sender, RoutedEventArgs e)
+        {
+            var item = (MenuItem)sender;
+            if (item.Parent == VideoTrackMenu) _player.VideoTrack = (long)item.Tag;
+            else if (item.Parent == AudioTrackMenu) _player.AudioTrack = (long)item.Tag;
+            else _player.SubtitleTrack = (long)item.Tag;
+            LoadTrackMenus();
+        }
+
+        private void PlayLocal(string[] paths)
+        {
+            var row = MainWindow.IptvDataTable.AddLocal(paths);
+            if (row == null) return;
+            var view = MainWindow.IptvDataTable.CategoryLiveDataTable.DefaultView;
+            LiveDataGrid.ItemsSource = view;
+            LiveTabItem.Visibility = Visibility.Visible;
+            LiveDataGrid.Tag = IptvDataTable.LocalCategory;
+            LiveCategoryView = false;
+            OpenRow(LiveDataGrid, view[IndexOf(view, row)]);
+        }
+
+        private void FileDragDropBehavior_OnFilesDropped(string[] files) => PlayLocal(files);
+
+        private void OpenFile_Click(object sender, RoutedEventArgs e)
+        {
+            if (((FrameworkElement)sender).Parent == LiveDataGrid.ContextMenu && LiveDataGrid.SelectedItem is DataRowView row)
+            {
+                OpenRow(LiveDataGrid, row);
+                return;
+            }
+            var dialog = new Microsoft.Win32.OpenFileDialog { Multiselect = true };
+            if (dialog.ShowDialog() == true) PlayLocal(dialog.FileNames);
+        }
+
+        private void OpenClipboard_Click(object sender, RoutedEventArgs e)
+        {
+            var address = Clipboard.GetText().Trim();
+            if (address != "") PlayLocal(new[] { address });
+        }
+
+        private void CopyToClipboard_Click(object sender, RoutedEventArgs e) => Clipboard.SetText(_player.Url ?? CurrentEntry["Url"].ToString());
+
+        private void TogglePlay_Click(object sender, RoutedEventArgs e)
+        {
+            if (_player.Url == null)
+            {
+                if (CurrentEntry != null) PlayAsync(CurrentEntry);
+                return;
+            }
+            _player.IsPaused = !_player.IsPaused;
+            NotificationMessage = _player.IsPaused ? DlgString("paused") : _playerPlayingString + "\n" + _player.MediaTitle;
+        }
+
+        private void StopButton_Click(object sender, RoutedEventArgs e)
+        {
+            ResetPlayer();
+            NotificationMessage = DlgString("stopped");
+        }
+
+        private void PreviousButton_Click(object sender, RoutedEventArgs e) => MoveCurrent(false);
+
+        private void NextButton_Click(object sender, RoutedEventArgs e) => MoveCurrent(true);
+
+        private void RepeatButton_Click(object sender, RoutedEventArgs e)
+        {
+            _repeatMode = (_repeatMode + 1) % RepeatPaths.Length;
+            RepeatPath.Data = (Geometry)FindResource(RepeatPaths[_repeatMode]);
+            NotificationMessage = new[] { DlgString("repeatoff"), _repeatOneString, _repeatAllString }[_repeatMode];
+        }
+
+        private void VideoSlider_PreviewMouseDown(object sender, MouseButtonEventArgs e) => _sliderHeld = true;
+
+        private void VideoSlider_PreviewMouseUp(object sender, MouseButtonEventArgs e)
+        {
+            _sliderHeld = false;
+            _player.Position = TimeSpan.FromSeconds(VideoSlider.Value);
+        }
+
+        private void ToggleMute_Click(object sender, RoutedEventArgs e)
+        {
+            _player.IsMuted = !_player.IsMuted;
+            NotificationMessage = DlgString(_player.IsMuted ? "muted" : "unmuted");
+        }
+
+        private void OnOpenSubtitleClick(object sender, RoutedEventArgs e)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog();
+            if (dialog.ShowDialog() != true) return;
+            _player.Command("sub-add", dialog.FileName);
+            LoadTrackMenus();
+        }
+
+        private void AspectRatio_Click(object sender, RoutedEventArgs e) => SetAspectRatio(AspectMenu.Items.IndexOf(sender));
+
+        private void CycleAspectRatio_Click(object sender, RoutedEventArgs e) => SetAspectRatio((_aspectIndex + 1) % AspectRatios.Length);
+
+        private void SetAspectRatio(int index)
+        {
+            _aspectIndex = index;
+            _player.SetProperty("video-aspect-override", AspectRatios[index]);
+            NotificationMessage = DlgString("aspect") + AspectRatios[index];
+        }
+
+        private void OnTakeScreenshotClick(object sender, RoutedEventArgs e)
+        {
+            var file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures), $"screenshot-{DateTime.Now:yyyyMMdd-HHmmss}.png");
+            _player.Command("screenshot-to-file", file);
+            NotificationMessage = DlgString("screenshot") + file;
+        }
+
+        private void Fullscreen_Click(object sender, RoutedEventArgs e) =>
+            MainWindow.Instance.WindowState = MainWindow.Instance.WindowState == WindowState.Maximized ? WindowState.Normal : WindowState.Maximized;
+
+        private void AlwaysTopIcon_Click(object sender, RoutedEventArgs e)
+        {
+            MainWindow.Instance.Topmost = !MainWindow.Instance.Topmost;
+            NotificationMessage = DlgString(MainWindow.Instance.Topmost ? "topmost" : "nottopmost");
+        }
+
+        private void EqualizerButton_OnClick(object sender, RoutedEventArgs e) => EqualizerPopup.IsOpen = !EqualizerPopup.IsOpen;
+
+        private void ContrastSlider_OnValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) => _player?.SetProperty("contrast", ((int)e.NewValue).ToString());
+        private void BrightnessSlider_OnValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) => _player?.SetProperty("brightness", ((int)e.NewValue).ToString());
+        private void SaturationSlider_OnValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) => _player?.SetProperty("saturation", ((int)e.NewValue).ToString());
+        private void HueSlider_OnValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) => _player?.SetProperty("hue", ((int)e.NewValue).ToString());
+        private void ContrastButton_OnClick(object sender, RoutedEventArgs e) => ContrastSlider.Value = 0;
+        private void BrightnessButton_OnClick(object sender, RoutedEventArgs e) => BrightnessSlider.Value = 0;
+        private void SaturationButton_OnClick(object sender, RoutedEventArgs e) => SaturationSlider.Value = 0;
+        private void HueButton_OnClick(object sender, RoutedEventArgs e) => HueSlider.Value = 0;
+
+        private void FileStreamInfo_Click(object sender, RoutedEventArgs e) =>
+            NotificationMessage = _player.Url == null ? DlgString("nomedia") : $"{_player.MediaTitle}\n{_player.Url}\n{_player.Position:hh\\:mm\\:ss} / {_player.Duration:hh\\:mm\\:ss}\n" +
+                string.Join("\n", _player.TrackList.Select(tracks => $"{tracks.Key}: {string.Join(", ", tracks.Value.Values)}"));
+
+        private void PlayerPage_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.OriginalSource is TextBox) return;
+            var grid = new[] { LiveDataGrid, VodDataGrid, SeriesDataGrid, FavoriteDataGrid }.FirstOrDefault(g => g.IsKeyboardFocusWithin);
+            if (grid != null)
+            {
+                if (e.Key != Key.Enter || !(grid.SelectedItem is DataRowView row)) return;
+                OpenRow(grid, row);
+                e.Handled = true;
+                return;
+            }
+            switch (e.Key)
+            {
+                case Key.Space: TogglePlay_Click(null, null); break;
+                case Key.Left: _player.Position -= TimeSpan.FromSeconds(10); break;
+                case Key.Right: _player.Position += TimeSpan.FromSeconds(10); break;
+                case Key.Up: VolumeSlider.Value += 5; break;
+                case Key.Down: VolumeSlider.Value -= 5; break;
+                case Key.F: Fullscreen_Click(null, null); break;
+                case Key.M: ToggleMute_Click(null, null); break;
+                case Key.Escape when MainWindow.Instance.WindowState == WindowState.Maximized: Fullscreen_Click(null, null); break;
+                default: return;
+            }
+            e.Handled = true;
+        }
+
+        private void InfoKeyboardControl_Click(object sender, RoutedEventArgs e) =>
+            KeyboardControlInfo.Visibility = KeyboardControlInfo.IsVisible ? Visibility.Collapsed : Visibility.Visible;
+
+        private void AddFavorite_OnClick(object sender, RoutedEventArgs e)
+        {
+            if (!(LiveDataGrid.SelectedItem is DataRowView row) || row["Url"] is DBNull) return;
+            MainWindow.ConfigMng.Instance.FavoritesDataTable.Rows.Add(row.Row.ItemArray);
+            NotificationMessage = DlgString("favoriteadded") + row["Name"];
+        }
+
+        private void RemoveFavorite_OnClick(object sender, RoutedEventArgs e)
+        {
+            if (FavoriteDataGrid.SelectedItem is DataRowView row) row.Row.Table.Rows.Remove(row.Row);
+        }
+
+        private void FavoriteDragDropBehavior_OnDropInitiated(object dragged, object target) =>
+            IptvDataTable.MoveRow(MainWindow.ConfigMng.Instance.FavoritesDataTable, ((DataRowView)dragged).Row, ((DataRowView)target).Row);
+
+        private void DeleteItem_OnClick(object sender, RoutedEventArgs e)
+        {
+            if (LiveDataGrid.SelectedItem is DataRowView row) row.Row.Table.Rows.Remove(row.Row);
+        }
+
+        private void DeleteAllItem_OnClick(object sender, RoutedEventArgs e)
+        {
+            if (LiveDataGrid.ItemsSource is DataView view) view.Cast<DataRowView>().ToList().ForEach(row => row.Row.Table.Rows.Remove(row.Row));
+        }
+
+        private void PlaylistButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (TogglePlaylist) HidePlaylist_Click(sender, e);
+            else BorderShowList_MouseDown(sender, null);
+        }
+
+        private void BorderShowList_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            BorderShowList.Visibility = Visibility.Collapsed;
+            RightPanel.Visibility = Visibility.Visible;
+            TogglePlaylist = true;
+            _sbOpacityUpRightArrow.Clone().Begin(RightPanel);
+            RightPanel.BeginAnimation(FrameworkElement.MarginProperty, new ThicknessAnimation(new Thickness(0, 0, 0, 70), _thicknessDuration));
+            NotificationMessage = DlgString("playliston");
+        }
+
+        private void EpgButton_Click(object sender, RoutedEventArgs e) => ToggleGuide(EpgViewInfo, false);
+
+        private void TimeTableButton_Click(object sender, RoutedEventArgs e) => ToggleGuide(EpgTimeTableView, true);
+
+        private async void ToggleGuide(DataGrid view, bool wholeDay)
+        {
+            if (view.IsVisible)
+            {
+                view.Visibility = Visibility.Collapsed;
+                return;
+            }
+            var url = CurrentEntry?["Url"].ToString();
+            var epg = await Task.Run(() => MainWindow.IptvDataTable.GetEpgDataTable(url, wholeDay));
+            if (epg.Rows.Count == 0)
+            {
+                NotificationMessage = DlgString("noepg");
+                return;
+            }
+            view.ItemsSource = epg.DefaultView;
+            view.Visibility = Visibility.Visible;
+        }
+
+        private void ShowHideUserInfoButton_Click(object sender, RoutedEventArgs e)
+        {
+            IsUserInfoOpen = sender != null && !IsUserInfoOpen;
+            var account = MainWindow.IptvDataTable;
+            AccNameBlock.Text = $"{account.AccountName}\n{account.Connections} / {account.AccountMaxConnections}\n{account.AccountStatus}";
+            AccBlock.Visibility = AccNameBlock.Visibility = IsUserInfoOpen ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        private void UserInfoButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (!TogglePlaylist) BorderShowList_MouseDown(sender, null);
+            ShowHideUserInfoButton_Click(sender, e);
+        }
+
+        private void BackAccounts_Click(object sender, RoutedEventArgs e) => MainWindow.Instance.Content = MainWindow.AccountInit;
+
+        private void RecStart_Click(object sender, RoutedEventArgs e)
+        {
+            if (RecStart.IsChecked) RecordingStop_Click(sender, e);
+            else if (MenuRecording.IsEnabled) RecordingStart_Click(sender, e);
+        }
+
+        private void RecordingStart_Click(object sender, RoutedEventArgs e) => RecSchedule.Visibility = Visibility.Visible;
+
+        private void StartRecording(int minutes)
+        {
+            var name = string.Concat(FullChannelName.Text.Split(Path.GetInvalidFileNameChars()));
+            var file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyVideos), $"{name} {DateTime.Now:yyyyMMdd-HHmmss}.ts");
+            _player.SetProperty("stream-record", file);
+            _recordingEnd = DateTime.Now.AddMinutes(minutes);
+            RecStart.IsChecked = true;
+            RecordingPulse.Margin = new Thickness(0, MainWindow.ConfigMng.Instance.IsDigitalClock ? 95 : 55, 30, 0);
+            RecRemaining.Margin = new Thickness(0, MainWindow.ConfigMng.Instance.IsDigitalClock ? 160 : 120, 30, 0);
+            RecordingPulse.Visibility = RecRemaining.Visibility = Visibility.Visible;
+            NotificationMessage = DlgString("recording") + file;
+        }
+
+        private void RecordingStop_Click(object sender, RoutedEventArgs e)
+        {
+            _player.SetProperty("stream-record", "");
+            RecStart.IsChecked = false;
+            RecordingPulse.Visibility = RecRemaining.Visibility = Visibility.Collapsed;
+            NotificationMessage = DlgString("recordstop");
+        }
+
+        private void SubDownload_Click(object sender, RoutedEventArgs e) =>
+            SubDownloader.Visibility = SubDownloader.IsVisible ? Visibility.Collapsed : Visibility.Visible;
+
+        private void DClockMenu_Click(object sender, RoutedEventArgs e)
+        {
+            var corner = int.Parse((string)((MenuItem)sender).Tag);
+            DigClock.HorizontalAlignment = corner % 2 == 0 ? HorizontalAlignment.Left : HorizontalAlignment.Right;
+            DigClock.VerticalAlignment = corner < 2 ? VerticalAlignment.Top : VerticalAlignment.Bottom;
+        }
+
+        private void BackGrid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) => MainWindow.Instance.DragMove();
+
+        private void UIElement_OnPreviewMouseDown(object sender, MouseButtonEventArgs e) =>
+            Dispatcher.BeginInvoke(new Action(() => PlayerPage.Focus()), DispatcherPriority.Input);
 
         private void DigitalClockButton_Click(object sender, RoutedEventArgs e)
         {
@@ -498,7 +1084,7 @@ namespace belreren.Pages.VideoPlayer
             var clockMenu = new ContextMenu();
             for (var corner = 0; corner < 4; corner++)
             {
-                var cornerItem = new MenuItem { Tag = corner.ToString() };
+                var cornerItem = new MenuItem { Tag = corner.ToString(), Header = LanguageManager.Instance.GetLanguageFromCurrentLanguage("corner" + corner, "MenuStrings") };
                 cornerItem.Click += DClockMenu_Click;
                 clockMenu.Items.Add(cornerItem);
             }
@@ -584,6 +1170,9 @@ namespace belreren.Pages.VideoPlayer
             ReloadAccountButton = new Button { Content = ReloadPathAcc };
             ReloadAccountButton.Click += ReloadAccountButton_Click;
             RightPanel.Children.Add(ReloadAccountButton);
+            ShowHideUserInfoButton = new Button();
+            ShowHideUserInfoButton.Click += ShowHideUserInfoButton_Click;
+            RightPanel.Children.Add(ShowHideUserInfoButton);
 
             var playlistTabs = new TabControl();
 
@@ -675,25 +1264,25 @@ namespace belreren.Pages.VideoPlayer
             ContrastSlider = new Slider();
             ContrastSlider.ValueChanged += ContrastSlider_OnValueChanged;
             equalizerPanel.Children.Add(ContrastSlider);
-            var contrastButton = new Button();
+            var contrastButton = new Button { Content = LanguageManager.Instance.GetLanguageFromCurrentLanguage("reset", "ButtonStrings") };
             contrastButton.Click += ContrastButton_OnClick;
             equalizerPanel.Children.Add(contrastButton);
             BrightnessSlider = new Slider();
             BrightnessSlider.ValueChanged += BrightnessSlider_OnValueChanged;
             equalizerPanel.Children.Add(BrightnessSlider);
-            var brightnessButton = new Button();
+            var brightnessButton = new Button { Content = LanguageManager.Instance.GetLanguageFromCurrentLanguage("reset", "ButtonStrings") };
             brightnessButton.Click += BrightnessButton_OnClick;
             equalizerPanel.Children.Add(brightnessButton);
             SaturationSlider = new Slider();
             SaturationSlider.ValueChanged += SaturationSlider_OnValueChanged;
             equalizerPanel.Children.Add(SaturationSlider);
-            var saturationButton = new Button();
+            var saturationButton = new Button { Content = LanguageManager.Instance.GetLanguageFromCurrentLanguage("reset", "ButtonStrings") };
             saturationButton.Click += SaturationButton_OnClick;
             equalizerPanel.Children.Add(saturationButton);
             HueSlider = new Slider();
             HueSlider.ValueChanged += HueSlider_OnValueChanged;
             equalizerPanel.Children.Add(HueSlider);
-            var hueButton = new Button();
+            var hueButton = new Button { Content = LanguageManager.Instance.GetLanguageFromCurrentLanguage("reset", "ButtonStrings") };
             hueButton.Click += HueButton_OnClick;
             equalizerPanel.Children.Add(hueButton);
             EqualizerPopup = new Popup { Child = equalizerPanel };
@@ -740,7 +1329,7 @@ namespace belreren.Pages.VideoPlayer
 
         private static MenuItem NewMenuItem(RoutedEventHandler click)
         {
-            var menuItem = new MenuItem();
+            var menuItem = new MenuItem { Header = LanguageManager.Instance.GetLanguageFromCurrentLanguage(click.Method.Name, "MenuStrings") };
             menuItem.Click += click;
             return menuItem;
         }

@@ -1,0 +1,23 @@
+using System.Data;
+using System.Windows.Controls;
+
+namespace belreren
+{
+    public class AccountInit : Page
+    {
+        public AccountInit()
+        {
+            var grid = new DataGrid { ItemsSource = MainWindow.ConfigMng.Instance.AccountsDataTable.DefaultView };
+            grid.MouseDoubleClick += (s, e) =>
+            {
+                if (!(grid.SelectedItem is DataRowView row) || row["List"].ToString() == "") return;
+                grid.CommitEdit();
+                MainWindow.ConfigMng.Instance.DefaultList = row["List"].ToString();
+                MainWindow.Instance.Content = MainWindow.Instance.PlayerPage;
+            };
+            Content = grid;
+        }
+
+        public void ReLoadAccounts() => IptvDataTable.ReloadAccounts(MainWindow.ConfigMng.Instance.AccountsDataTable);
+    }
+}
