@@ -11,7 +11,7 @@ namespace belreren
 
     public class DownloaderDialog : Window
     {
-        public readonly ProgressBar ProgressBar = new ProgressBar { Height = 10 };
+        public readonly ProgressBar ProgressBar = new ProgressBar { Height = 10, IsIndeterminate = true };
         public readonly CheckBox TopmostCbk = new CheckBox { Content = LanguageManager.Instance.GetLanguageFromCurrentLanguage("topmost", "ButtonStrings") };
         public readonly TextBox TextBoxSource = new TextBox();
         public readonly TextBlock TxtInfo = new TextBlock();

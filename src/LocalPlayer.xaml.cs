@@ -145,7 +145,7 @@ namespace belreren.Pages.VideoPlayer
             Background = ContainerGrid.Background = Brushes.Black;
             TextElement.SetForeground(ContainerGrid, Brushes.White);
             TopBar.Background = RightPanel.Background = BottomBar.Background = new SolidColorBrush(Color.FromArgb(200, 20, 20, 20));
-            BackGrid.Background = GridResizeGrip.Background = Brushes.Transparent;
+            BackGrid.Background = GridResizeGrip.Background = BorderShowList.Background = Brushes.Transparent;
             TopBar.Height = 50;
             GridResizeGrip.Width = GridResizeGrip.Height = 10;
             BottomBar.Height = 70;
@@ -477,8 +477,7 @@ namespace belreren.Pages.VideoPlayer
         private void HueButton_OnClick(object sender, RoutedEventArgs e) => HueSlider.Value = 0;
 
         private void FileStreamInfo_Click(object sender, RoutedEventArgs e) =>
-            NotificationMessage = _player.Url == null ? DlgString("nomedia") : $"{_player.MediaTitle}\n{_player.Url}\n{_player.Position:hh\\:mm\\:ss} / {_player.Duration:hh\\:mm\\:ss}\n" +
-                string.Join("\n", _player.TrackList.Select(tracks => $"{tracks.Key}: {string.Join(", ", tracks.Value.Values)}"));
+            NotificationMessage = _player.Url == null ? DlgString("nomedia") : $"{_player.MediaTitle}\n{_player.Url}\n{_player.Position:hh\\:mm\\:ss} / {_player.Duration:hh\\:mm\\:ss}";
 
         private void PlayerPage_PreviewKeyDown(object sender, KeyEventArgs e)
         {
