@@ -1,6 +1,6 @@
 // A plain stand-in for the mpv player library, which is a renderer and is not rebuilt here.
 // It keeps what the page sets and reads back, raises MediaLoaded after a load and MediaEnded when
-// the position reaches the duration, and renders and decodes nothing.
+// a seek reaches the duration (zero, as it decodes nothing), and renders nothing.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,7 +50,7 @@ namespace libmpv.Host
             set
             {
                 _position = value < TimeSpan.Zero ? TimeSpan.Zero : value;
-                if (Url != null && Duration > TimeSpan.Zero && _position >= Duration) MediaEnded?.Invoke(this, EventArgs.Empty);
+                if (Url != null && _position >= Duration) MediaEnded?.Invoke(this, EventArgs.Empty);
             }
         }
 
