@@ -23,7 +23,7 @@ namespace belreren
             public string MaxConnect { get; set; }
             public double PlaylistWidth { get; set; } = 350;
             public DataTable AccountsDataTable { get; set; } = new DataTable("Accounts") { Columns = { "List", "Name", "Connections", "ExpireDate", "MaxConnections", "Status" } };
-            public DataTable FavoritesDataTable { get; set; } = new DataTable("Favorites") { Columns = { "Category", "Name", "Url", "Logo" } };
+            public DataTable FavoritesDataTable { get; set; } = IptvDataTable.NewTable("Favorites");
             public string Language { get; set; } = "en";
 
             public static ConfigMng Load()

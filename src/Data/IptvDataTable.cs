@@ -24,7 +24,7 @@ namespace belreren
         public bool StillThere;
         private string _listUrl, _userName;
 
-        private static DataTable NewTable(string name) => new DataTable(name) { Columns = { "Category", "Name", "Url", "Logo" } };
+        public static DataTable NewTable(string name) => new DataTable(name) { Columns = { "Category", "Name", "Url", "Logo" } };
 
         public void GetDataFromFile(string url)
         {
