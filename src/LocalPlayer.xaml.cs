@@ -696,15 +696,14 @@ namespace belreren.Pages.VideoPlayer
             AccBlock.Text = MainWindow.IptvDataTable.AccountExpireDate;
             MainWindow.ConfigMng.Instance.ActiveDate = AccBlock.Text; 
             MainWindow.ConfigMng.Instance.MaxConnect = MainWindow.IptvDataTable.AccountMaxConnections;
-            // DateTime.Parse uses the current culture and throws if the expiry text isn't a date
-            // the culture can read. In that case the tabs and buttons hidden above stay hidden.
-            DateTime expDate = DateTime.Parse(AccBlock.Text); // Parse Date from text.  
+            // An expiry text that the current culture can't read as a date (empty for an unlimited
+            // account) leaves the earliest date, so the method goes on and the tabs come back.
+            DateTime.TryParse(AccBlock.Text, out DateTime expDate); // Parse Date from text.  
             var activeDateCenter = DateTime.Now.Date; // Get Now time.
-            // The month distance uses only year and month, so days are ignored, and Math.Abs also
-            // flags dates already past. For example, expiry 2025-03-31 with today 2025-02-01 gives
-            // |1 + 0| = 1, so the text turns red. Expiry 2024-12-15 with today 2025-02-01 gives
-            // |-2| = 2, so it stays white.
-            int monthExp = Math.Abs((expDate.Month - activeDateCenter.Month) + 12 * (expDate.Year - activeDateCenter.Year));
+            // The month distance uses only year and month, so days are ignored; dates already past
+            // give a negative distance. For example, expiry 2025-03-31 with today 2025-02-01 gives
+            // 1 + 0 = 1, so the text turns red, as does expiry 2024-12-15 (-2).
+            int monthExp = (expDate.Month - activeDateCenter.Month) + 12 * (expDate.Year - activeDateCenter.Year);
             AccBlock.Foreground = monthExp <= 1 ? new BrushConverter().ConvertFrom("#F96057") as Brush : new BrushConverter().ConvertFrom("#FFFFFF") as Brush;
 
             // If the account no longer exists, the whole account list is reloaded. Otherwise only

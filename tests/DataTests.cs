@@ -35,7 +35,7 @@ namespace belreren.Tests
         private static string Account(string query) => !query.StartsWith("/player_api.php") ? "#EXTM3U\n" +
             "#EXTINF:-1 tvg-logo=\"http://l/1.png\" group-title=\"News, World\",BBC, One\nhttp://h/u/p/101.ts\n#EXTINF:-1 group-title=\"Films\",Film A\n" +
             "http://h/movie/u/p/7.mkv\n#EXTINF:-1 group-title=\"Drama\",Show S1\nhttp://h/series/u/p/9.mp4\n#EXTINF:-1 group-title=\"News, World\",CNN\nhttp://h/u/p/102.ts\n"
-            : "{\"user_info\":{\"username\":\"u\",\"auth\":" + (query.Contains("gone") ? 0 : 1) + ",\"status\":\"Active\",\"exp_date\":\"1767225600\",\"active_cons\":\"0\",\"max_connections\":2}}";
+            : "{\"user_info\":{\"username\":\"u\",\"auth\":" + (query.Contains("gone") ? 0 : 1) + ",\"status\":\"Active\",\"exp_date\":" + (query.Contains("gone") ? "null" : "\"1767225600\"") + ",\"active_cons\":\"0\",\"max_connections\":2}}";
 
         private static string Names(DataView view) => string.Join(",", view.Cast<DataRowView>().Select(r => r["Name"]));
 
@@ -59,7 +59,7 @@ namespace belreren.Tests
             var url = Serve(Account);
             var data = new IptvDataTable();
             data.GetDataFromFile(url.Replace("=u&", "=gone&"));
-            Assert.False(data.StillThere);
+            Assert.Equal((false, ""), (data.StillThere, data.AccountExpireDate));
             var accounts = new MainWindow.ConfigMng().AccountsDataTable;
             accounts.Rows.Add(url.Replace("&", "&amp;"), "old");
             accounts.Rows.Add(url.Replace("=u&", "=gone&"), "gone");

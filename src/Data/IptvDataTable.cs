@@ -55,7 +55,7 @@ namespace belreren
             Connections = Value(user, "active_cons");
             AccountMaxConnections = Value(user, "max_connections");
             AccountStatus = Value(user, "status");
-            AccountExpireDate = (long.TryParse(Value(user, "exp_date"), out var exp) ? DateTimeOffset.FromUnixTimeSeconds(exp).LocalDateTime : DateTime.Today).ToShortDateString();
+            AccountExpireDate = long.TryParse(Value(user, "exp_date"), out var exp) ? DateTimeOffset.FromUnixTimeSeconds(exp).LocalDateTime.ToShortDateString() : "";
         }
 
         private static string Value(JsonElement element, string name) =>
