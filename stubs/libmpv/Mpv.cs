@@ -72,8 +72,6 @@ namespace libmpv.Host
 
         public void SetProperty(string name, string value) => _properties[name] = value;
 
-        public string GetProperty(string name) => _properties.TryGetValue(name, out var value) ? value : null;
-
         public void Command(params string[] args)
         {
             if (args[0] != "sub-add") return;
