@@ -77,7 +77,7 @@ namespace belreren.Pages.VideoPlayer
         private CollectionViewSource LiveCollectionViewSource, VodCollectionViewSource, SeriesCollectionViewSource;
 
         private MpvPlayerHost _player;
-        private readonly DispatcherTimer _clockTtimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+        private readonly DispatcherTimer _clockTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
         private readonly DispatcherTimer _playerTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
         private readonly Storyboard _sbOpacityDown, _sbOpacityUpRightArrow;
         private readonly Duration _thicknessDuration = new Duration(TimeSpan.FromMilliseconds(300));
@@ -186,14 +186,14 @@ namespace belreren.Pages.VideoPlayer
             ItemCopyToClipboard.IsEnabled = MenuRecording.IsEnabled = ItemSubDownload.IsEnabled = false;
             TrackInfoClear();
 
-            _clockTtimer.Tick += (s, e) =>
+            _clockTimer.Tick += (s, e) =>
             {
                 var timeNow = DateTime.Now;
                 DigClock.Hours = timeNow.Hour;
                 DigClock.Minutes = timeNow.Minute;
                 DigClock.Seconds = timeNow.Second;
             };
-            if (MainWindow.ConfigMng.Instance.IsDigitalClock) _clockTtimer.Start();
+            if (MainWindow.ConfigMng.Instance.IsDigitalClock) _clockTimer.Start();
             else DigClock.Opacity = 0;
             _playerTimer.Tick += PlayerTimer_Tick;
             _playerTimer.Start();
@@ -647,13 +647,13 @@ namespace belreren.Pages.VideoPlayer
                 DigClock.Hours = timeNow.Hour;
                 DigClock.Minutes = timeNow.Minute;
                 DigClock.Seconds = timeNow.Second;
-                _clockTtimer.Start();
+                _clockTimer.Start();
                 var sbFadeIn = this.GetStoryboardResource<Storyboard>("FadeIn").Clone();
                 sbFadeIn.Begin(DigClock);
             }
             else
             {
-                _clockTtimer.Stop();
+                _clockTimer.Stop();
                 var sbFadeOut = this.GetStoryboardResource<Storyboard>("FadeOut").Clone();
                 sbFadeOut.Begin(DigClock);
                 RecordingPulse.Margin = new Thickness(0, 55, 30, 0);
