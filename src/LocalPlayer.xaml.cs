@@ -737,7 +737,7 @@ namespace belreren.Pages.VideoPlayer
             //  Filter Live
             if (LiveCollectionViewSource.View != null)
             {
-                LiveCollectionViewSource.View.Filter = new Predicate<object>(LiveListFilter);
+                LiveCollectionViewSource.View.Filter = LiveListFilter;
                 this.LiveCollectionViewSource.Source = MainWindow.IptvDataTable.CategoryLiveDataTable.DefaultView;
             }
 
@@ -748,7 +748,7 @@ namespace belreren.Pages.VideoPlayer
             //  Filter Vod
             if (VodCollectionViewSource.View != null)
             {
-                VodCollectionViewSource.View.Filter = new Predicate<object>(VodListFilter);
+                VodCollectionViewSource.View.Filter = VodListFilter;
                 this.VodCollectionViewSource.Source = MainWindow.IptvDataTable.CategoryVodDataTable.DefaultView;
             }
 
@@ -759,7 +759,7 @@ namespace belreren.Pages.VideoPlayer
             //  Filter Series
             if (SeriesCollectionViewSource.View != null)
             {
-                SeriesCollectionViewSource.View.Filter = new Predicate<object>(SeriesListFilter);
+                SeriesCollectionViewSource.View.Filter = SeriesListFilter;
                 this.SeriesCollectionViewSource.Source = MainWindow.IptvDataTable.CategorySeriesDataTable.DefaultView;
             }
 
@@ -785,7 +785,7 @@ namespace belreren.Pages.VideoPlayer
             try
             {
                 Storyboard sb = _sbOpacityDown.Clone();
-                sb.Completed += (delegate (object o, EventArgs t)
+                sb.Completed += (o, t) =>
                 {
                     RightPanel.Visibility = Visibility.Collapsed;
                     TogglePlaylist = false;
@@ -797,14 +797,13 @@ namespace belreren.Pages.VideoPlayer
                         var thicknessShowList = new ThicknessAnimation(new Thickness(0, 0, 0, 0), _thicknessDuration);
                         BorderShowList.BeginAnimation(FrameworkElement.MarginProperty, thicknessShowList);
                     }
-                });
+                };
                 sb.Begin(RightPanel);
 
                 double panelWidth = MainWindow.ConfigMng.Instance.PlaylistWidth;
-                // This equals -panelWidth. The negative right margin pushes the panel fully past
-                // the right edge, for example width 350 gives margin -350.
-                var marginRight = panelWidth - panelWidth * 2;
-                var thickness = new ThicknessAnimation(new Thickness(0, 0, marginRight, 0), _thicknessDuration);
+                // The negative right margin pushes the panel fully past the right edge, for example
+                // width 350 gives margin -350.
+                var thickness = new ThicknessAnimation(new Thickness(0, 0, -panelWidth, 0), _thicknessDuration);
                 RightPanel.BeginAnimation(FrameworkElement.MarginProperty, thickness);
                 NotificationMessage = _playerPlaylistOffString;
                 PlayerPage.Focus();
@@ -898,7 +897,7 @@ namespace belreren.Pages.VideoPlayer
                     // The position is taken relative to the main window, so the cursor point
                     // becomes the new bottom-right corner. The +5 keeps the corner slightly past
                     // the grip.
-                    var resizepointmouse = e.GetPosition((IInputElement)MainWindow.Instance);
+                    var resizepointmouse = e.GetPosition(MainWindow.Instance);
                     var x = resizepointmouse.X;
                     var y = resizepointmouse.Y;
 
@@ -1105,7 +1104,7 @@ namespace belreren.Pages.VideoPlayer
             LocalPlayerMenu.Items.Add(NewMenuItem(Fullscreen_Click));
             LocalPlayerMenu.Items.Add(NewMenuItem(OnTakeScreenshotClick));
             AspectMenu = new MenuItem();
-            for (var ratio = 0; ratio < 10; ratio++)
+            for (var ratio = 0; ratio < AspectRatios.Length; ratio++)
             {
                 AspectMenu.Items.Add(NewMenuItem(AspectRatio_Click));
             }
